@@ -54,11 +54,15 @@ namespace infrunner
                         case 1:
                             main.Dispatcher.Invoke(() => main.messages.Items.Add($"Packet {packetid} received"));
                             var connectedUsername = packetreader.readMessage();
+                            var connectedUid = packetreader.readMessage();
                             handlePlayerConnect(connectedUsername);
                             break;
                         case 5:
+                            var message = packetreader.readMessage();
+                            main.Dispatcher.Invoke(() => main.messages.Items.Add(message));
                             break;
                         case 10:
+                            var leftUid = packetreader.readMessage();
                             break;
                     }
                 }
