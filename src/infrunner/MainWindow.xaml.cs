@@ -788,7 +788,7 @@ namespace infrunner
 
         /// <summary>
         /// Marks the pointer as on the bar, which starts update's 200-tick countdown, and begins a
-        /// half-second animation of Window.TopProperty from the button's current Canvas top to 5.
+        /// half-second animation of Canvas.TopProperty from the button's current Canvas top to 5.
         /// </summary>
         private void mouseEnteredBar(object sender, MouseEventArgs e)
         {
@@ -797,13 +797,13 @@ namespace infrunner
             animation.From = Canvas.GetTop(quitButton);
             animation.To = 5;
             animation.Duration = TimeSpan.FromSeconds(0.5);
-            quitButton.BeginAnimation(Window.TopProperty, animation);
+            quitButton.BeginAnimation(Canvas.TopProperty, animation);
             return;
         }
 
         /// <summary>
         /// Called by update when the bar countdown ends or the flag is clear; animates
-        /// Window.TopProperty on the button from its Canvas top to -25 over half a second.
+        /// Canvas.TopProperty on the button from its Canvas top to -25 over half a second.
         /// </summary>
         private void slideInQuitButton()
         {
@@ -811,7 +811,7 @@ namespace infrunner
             animation.From = Canvas.GetTop(quitButton);
             animation.To = -25;
             animation.Duration = TimeSpan.FromSeconds(0.5);
-            this.quitButton.BeginAnimation(Window.TopProperty, animation);
+            this.quitButton.BeginAnimation(Canvas.TopProperty, animation);
             return;
         }
 
@@ -882,6 +882,7 @@ namespace infrunner
                 case 0: // default
                     bg_ground.Fill = Brushes.Cyan;
                     this.doRainfall = false;
+                    this.background_rain.Children.Clear(); // drops stop moving once rainfall is off
                     this.doThunderstorm = false;
                     break;
 
@@ -1470,7 +1471,7 @@ namespace infrunner
             this.pausedText.BeginAnimation(Control.FontSizeProperty, animation);
             this.pausedText.BeginAnimation(UIElement.OpacityProperty, r2);
             this.resumeText.BeginAnimation(UIElement.OpacityProperty, r2);
-            this.resumeText.BeginAnimation(Window.TopProperty, animate);
+            this.resumeText.BeginAnimation(Canvas.TopProperty, animate);
             this.pausedscreenBackground.BeginAnimation(UIElement.OpacityProperty, r);
         }
 
@@ -1494,7 +1495,7 @@ namespace infrunner
             animate.To = (gameWindow.Height / 2) - (this.resumeText.Height / 2) + 100;
             animate.Duration = TimeSpan.FromSeconds(0.2);
             this.pausedText.BeginAnimation(UIElement.OpacityProperty, r2);
-            this.resumeText.BeginAnimation(Window.TopProperty, animate);
+            this.resumeText.BeginAnimation(Canvas.TopProperty, animate);
             this.pausedscreenBackground.BeginAnimation(UIElement.OpacityProperty, r);
         }
 
@@ -2046,6 +2047,7 @@ namespace infrunner
                 long highscore = Convert.ToInt64(splitteddata[0]);
                 long multiplier = Convert.ToInt64(splitteddata[1]);
                 this.playerHighscore = highscore;
+                this.prevHighscore = highscore; // a run must beat the saved highscore to count as new
                 this.multiplier = multiplier;
                 hideLoadingScreen();
             }
@@ -2065,7 +2067,7 @@ namespace infrunner
 
         /// <summary>
         /// Creates the profile folder if it is missing, then writes 0:1, a highscore of 0 and a
-        /// multiplier of 1, as the starting data. The folder comes from selectedProfileName and the
+        /// multiplier of 1, as the starting data unless the profile already has a data file. The folder comes from selectedProfileName and the
         /// file path from loggedInAs, which menuButtonClick sets equal beforehand.
         /// </summary>
         private async Task createProfile()
@@ -2077,7 +2079,9 @@ namespace infrunner
                     Directory.CreateDirectory(this.currentDir + @"\profiles\" + this.selectedProfileName);
                 }
                 catch (Exception) { }
-            } using (StreamWriter profilereader = new StreamWriter(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt"))
+            }
+            if (!File.Exists(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt")) // keep an existing profile's data
+            using (StreamWriter profilereader = new StreamWriter(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt"))
             {
                 await profilereader.WriteAsync("0:1");
             }
@@ -2095,7 +2099,7 @@ namespace infrunner
         /// Two-step sequence: step 1 animates startAnimRect1 from (-77, -37), its markup position,
         /// toward (800, -355) over 0.25 s, and its Completed starts step 2, which animates
         /// startAnimRect2 from (-12, 219) toward (-850, 525). The animated properties are
-        /// Window.LeftProperty and Window.TopProperty.
+        /// Canvas.LeftProperty and Canvas.TopProperty.
         /// </summary>
         private void startScreenAnimation(int rect)
         {
@@ -2110,8 +2114,8 @@ namespace infrunner
                 animation2.From = -37;
                 animation2.To = -355;
                 animation2.Completed += (sender, EventArgs) => startScreenAnimation(2);
-                startAnimRect1.BeginAnimation(Window.LeftProperty, animation);
-                startAnimRect1.BeginAnimation(Window.TopProperty, animation2);
+                startAnimRect1.BeginAnimation(Canvas.LeftProperty, animation);
+                startAnimRect1.BeginAnimation(Canvas.TopProperty, animation2);
             }
             else if (rect == 2)
             {
@@ -2119,8 +2123,8 @@ namespace infrunner
                 animation.To = -850;
                 animation2.From = 219;
                 animation2.To = 525;
-                startAnimRect2.BeginAnimation(Window.LeftProperty, animation);
-                startAnimRect2.BeginAnimation(Window.TopProperty, animation2);
+                startAnimRect2.BeginAnimation(Canvas.LeftProperty, animation);
+                startAnimRect2.BeginAnimation(Canvas.TopProperty, animation2);
             }
         }
         
