@@ -2,7 +2,7 @@
  * Handles one accepted connection on the listening side: the constructor reads the opening packet
  * to learn the player's name, gives the player a new Guid, then starts a background loop. The loop
  * reads a one-byte id per packet and calls the matching broadcast on the shared internalserver.
- * The constructor blocks until that name arrives, so the accept loop that creates it waits too.
+ * The constructor blocks until that name arrives; the accept loop creates it on a task of its own.
  */
 using System;
 using System.Net.Sockets;
@@ -57,8 +57,10 @@ namespace infrunner
             }
             catch (Exception exception)
             {
-                // Any read or send failure ends the loop and closes this socket.
+                // Any read or send failure ends the loop, closes this socket and drops this player
+                // from the shared list, telling the others that it left.
                 clientsocket.Close();
+                intserver.sendDisconnect(uid.ToString());
                 return;
             }
             
