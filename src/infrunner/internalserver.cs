@@ -2,8 +2,8 @@
  * Accepts TCP connections and fans packets out to every connected player. Each accepted socket
  * becomes a client on its own task, which reads its name and then runs its own read loop. The
  * client list is shared with those loops, which call back into the broadcast methods and lock the
- * list while they use it. The accept
- * loop runs inside the constructor, so construction blocks the calling thread.
+ * list while they use it. The accept loop runs inside the constructor, so construction blocks the
+ * calling thread.
  */
 using System;
 using System.Collections.Generic;
