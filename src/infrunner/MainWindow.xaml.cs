@@ -2067,8 +2067,9 @@ namespace infrunner
 
         /// <summary>
         /// Creates the profile folder if it is missing, then writes 0:1, a highscore of 0 and a
-        /// multiplier of 1, as the starting data unless the profile already has a data file. The folder comes from selectedProfileName and the
-        /// file path from loggedInAs, which menuButtonClick sets equal beforehand.
+        /// multiplier of 1, as the starting data unless the profile already has a data file. The
+        /// folder comes from selectedProfileName and the file path from loggedInAs, which
+        /// menuButtonClick sets equal beforehand.
         /// </summary>
         private async Task createProfile()
         {
@@ -2081,9 +2082,11 @@ namespace infrunner
                 catch (Exception) { }
             }
             if (!File.Exists(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt")) // keep an existing profile's data
-            using (StreamWriter profilereader = new StreamWriter(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt"))
             {
-                await profilereader.WriteAsync("0:1");
+                using (StreamWriter profilereader = new StreamWriter(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt"))
+                {
+                    await profilereader.WriteAsync("0:1");
+                }
             }
         }
 

@@ -49,7 +49,8 @@ namespace infrunner
                 Task.Run(() => // a peer that sends no name holds up only its own task
                 {
                     var newclient = new client(accepted, this);
-                    lock (users) { users.Add(newclient); sendConnection(); }
+                    lock (users) { users.Add(newclient); }
+                    sendConnection();
                 });
             }
         }
