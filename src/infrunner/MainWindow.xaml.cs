@@ -647,16 +647,16 @@ namespace infrunner
 
             // Left-to-right gradient across the 300-wide warning strip: transparent up to 10% of
             // the width, fading to red by the middle, then solid red to the right edge.
-            LinearGradientBrush warningbuh = new LinearGradientBrush(); // warning fading in/out label
-            warningbuh.StartPoint = new Point(0, 1);
-            warningbuh.EndPoint = new Point(1, 1);
-            warningbuh.GradientStops.Add(new GradientStop(
+            LinearGradientBrush warningBrush = new LinearGradientBrush(); // warning fading in/out label
+            warningBrush.StartPoint = new Point(0, 1);
+            warningBrush.EndPoint = new Point(1, 1);
+            warningBrush.GradientStops.Add(new GradientStop(
                 System.Windows.Media.Colors.Red, 1));
-            warningbuh.GradientStops.Add(new GradientStop(
+            warningBrush.GradientStops.Add(new GradientStop(
                 System.Windows.Media.Colors.Red, .5));
-            warningbuh.GradientStops.Add(new GradientStop(
+            warningBrush.GradientStops.Add(new GradientStop(
                 System.Windows.Media.Colors.Transparent, 0.1));
-            performanceWarningRect.Fill = warningbuh;
+            performanceWarningRect.Fill = warningBrush;
             // Vignette brush for the start screen.
             decorateStartScreen();
             this.createMainMenu();
@@ -924,11 +924,11 @@ namespace infrunner
             // end rect init
 
             //   start brush init
-            LinearGradientBrush bg_ground_fill = new LinearGradientBrush();
+            LinearGradientBrush bg_sky_fill = new LinearGradientBrush();
             // Runs from the bottom (offset 0) to the top (offset 1); for the clear world the
             // 100-px sky is blue at the top and cyan from y 75 down.
-            bg_ground_fill.StartPoint = new Point(1, 1);
-            bg_ground_fill.EndPoint = new Point(1, 0);
+            bg_sky_fill.StartPoint = new Point(1, 1);
+            bg_sky_fill.EndPoint = new Point(1, 0);
 
 
             System.Windows.Media.Color NIGHT = System.Windows.Media.Colors.Cyan;
@@ -941,21 +941,21 @@ namespace infrunner
             switch (type) // set colors and other vars depending on the world type
             {
                 case 0: // default
-                    bg_ground_fill.GradientStops.Add(new GradientStop(
+                    bg_sky_fill.GradientStops.Add(new GradientStop(
                         SKY, 1));
-                    bg_ground_fill.GradientStops.Add(new GradientStop(
+                    bg_sky_fill.GradientStops.Add(new GradientStop(
                         NIGHT, 0.25));
                     break;
                 case 1: // rainfall 40mm
-                    bg_ground_fill.GradientStops.Add(new GradientStop(
+                    bg_sky_fill.GradientStops.Add(new GradientStop(
                         RAINFAL, 1));
-                    bg_ground_fill.GradientStops.Add(new GradientStop(
+                    bg_sky_fill.GradientStops.Add(new GradientStop(
                         RAINFALL, 0.25));
                     break;
                 case 2: // thunderstorm 60mm
-                    bg_ground_fill.GradientStops.Add(new GradientStop(
+                    bg_sky_fill.GradientStops.Add(new GradientStop(
                         THUNDERSTORM, 1));
-                    bg_ground_fill.GradientStops.Add(new GradientStop(
+                    bg_sky_fill.GradientStops.Add(new GradientStop(
                         DARKNESS, 0.25));
                     break;
                 default:
@@ -971,7 +971,7 @@ namespace infrunner
             bg_surface_fill.GradientStops.Add(new GradientStop(
                 System.Windows.Media.Colors.SandyBrown, 0.5));
             //  end brush init
-            bg_sky.Fill = bg_ground_fill;
+            bg_sky.Fill = bg_sky_fill;
             bg_surface_2.Fill = bg_surface_fill;
             this.background_world.Children.Add(bg_sky);
             this.background_world.Children.Add(bg_ground);
@@ -2059,9 +2059,9 @@ namespace infrunner
         /// </summary>
         private async Task save()
         {
-            using (StreamWriter profilereader = new StreamWriter(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt"))
+            using (StreamWriter profilewriter = new StreamWriter(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt"))
             {
-                await profilereader.WriteAsync(string.Format("{0}:{1}", this.playerHighscore, this.multiplier));
+                await profilewriter.WriteAsync(string.Format("{0}:{1}", this.playerHighscore, this.multiplier));
             }
         }
 
@@ -2083,9 +2083,9 @@ namespace infrunner
             }
             if (!File.Exists(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt")) // keep an existing profile's data
             {
-                using (StreamWriter profilereader = new StreamWriter(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt"))
+                using (StreamWriter profilewriter = new StreamWriter(this.currentDir + @"\profiles\" + this.loggedInAs + @"\data.txt"))
                 {
-                    await profilereader.WriteAsync("0:1");
+                    await profilewriter.WriteAsync("0:1");
                 }
             }
         }
