@@ -990,7 +990,7 @@ namespace infrunner
             DoubleAnimation translation = new DoubleAnimation();
             translation.From = 860;
             translation.To = -60;
-            translation.Duration = TimeSpan.FromSeconds((speed));
+            translation.Duration = TimeSpan.FromSeconds(speed);
             Rectangle enemy = new Rectangle();
             enemy.Width = 40;
             enemy.Height = 40;
@@ -1017,7 +1017,7 @@ namespace infrunner
             DoubleAnimation translation = new DoubleAnimation();
             translation.From = 860;
             translation.To = -60;
-            translation.Duration = TimeSpan.FromSeconds((speed));
+            translation.Duration = TimeSpan.FromSeconds(speed);
             Rectangle collectable = new Rectangle();
             collectable.Width = 30;
             collectable.Height = 30;
@@ -1596,7 +1596,7 @@ namespace infrunner
             {
                 animation.From = 24;
                 animation.To = 23;
-                animation.Duration = TimeSpan.FromSeconds(0.3); ;
+                animation.Duration = TimeSpan.FromSeconds(0.3);
             }
             if (!(stage > 4))
             {
@@ -2113,7 +2113,7 @@ namespace infrunner
             if (rect == 1)
             {
                 animation.From = -77;
-                animation.To = (800);
+                animation.To = 800;
                 animation2.From = -37;
                 animation2.To = -355;
                 animation2.Completed += (sender, EventArgs) => startScreenAnimation(2);
