@@ -44,8 +44,8 @@ namespace infrunner
                             intserver.sendConnection();
                             break;
                         case 5:
-                            var message1 = packetreader.readMessage();
-                            intserver.sendMessageToPlayers(message1);
+                            var message = packetreader.readMessage();
+                            intserver.sendMessageToPlayers(message);
                             break;
                         case 10:
                             var uid1 = packetreader.readMessage();
